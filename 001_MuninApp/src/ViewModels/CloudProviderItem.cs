@@ -1,0 +1,26 @@
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+using CommunityToolkit.Mvvm.ComponentModel;
+
+using Munin.Core;
+
+namespace Munin.App.ViewModels;
+
+/// <summary>
+/// A cloud provider entry with its key, display name and whether it is connected.
+/// </summary>
+public partial class CloudProviderItem : ObservableObject
+{
+    public CloudProviderItem(string key, string display)
+    {
+        Key = key;
+        Display = display;
+    }
+
+    public string Key { get; }
+    public string Display { get; }
+
+    [ObservableProperty]
+    private bool connected;
+}
