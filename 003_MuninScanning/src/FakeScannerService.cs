@@ -23,8 +23,8 @@ public sealed class FakeScannerService : IScannerService
             new ScannerDevice(
                 Id: "fake:raven-go",
                 Name: "Raven Go (simulated)",
-                MaxDpi: 1592,
-                PaperMm: 12826),
+                VendorId: 1592,
+                ProductId: 12826),
         ]);
 
     public async IAsyncEnumerable<ScannedPage> ScanAsync(
@@ -47,7 +47,7 @@ public sealed class FakeScannerService : IScannerService
             // 5.
             yield return new ScannedPage(
                 Index: pageIndex++,
-                Bytes: SampleImages.A4(dpi, reverseGradient: false),
+                ImageData: SampleImages.A4(dpi, reverseGradient: false),
                 MimeType: "image/png");
 
             if (request.Side == PaperSide.Duplex)
@@ -56,7 +56,7 @@ public sealed class FakeScannerService : IScannerService
                 var reverse = sheet % 2 == 0;
                 yield return new ScannedPage(
                     Index: pageIndex++,
-                    Bytes: SampleImages.A4(dpi, reverseGradient: reverse),
+                    ImageData: SampleImages.A4(dpi, reverseGradient: reverse),
                     MimeType: "image/png");
             }
 

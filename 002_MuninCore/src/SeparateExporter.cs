@@ -1,0 +1,9 @@
+namespace Munin.Core;
+
+/// <summary>
+/// Keys of the send destinations, as <see cref="Profiles.ScanProfile.DestinationKind"/> names them.
+/// </summary>
+public static class SeparateExporter
+{
+    public const string FolderKey = "Folder";
+}
