@@ -21,6 +21,10 @@ public partial class CloudProviderItem : ObservableObject
     public string Key { get; }
     public string Display { get; }
 
+    /// <summary>One entry of the cloud server's list: {"key", "display", "connected"}.</summary>
+    public static CloudProviderItem FromJson(JsonNode entry) =>
+        new((string)entry["key"]!, (string)entry["display"]!) { Connected = (bool?)entry["connected"] == true };
+
     [ObservableProperty]
     private bool connected;
 }

@@ -1,3 +1,4 @@
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
@@ -30,6 +31,7 @@ public partial class MainWindow : Window
         resources["RefreshIcon"] = StreamGeometry.Parse("M8,1 A7,7 0 1 0 15,8 L13,8 A5,5 0 1 1 8,3 L8,6 L12.5,3 L8,0 Z");
         resources["DeleteIcon"] = StreamGeometry.Parse("M6.4,1.8 L9.6,1.8 L9.6,2.8 L13.6,2.8 L13.6,4.4 L2.4,4.4 L2.4,2.8 L6.4,2.8 Z M3.4,5.6 L12.6,5.6 L12,14.2 L4,14.2 Z");
         resources["FolderIcon"] = StreamGeometry.Parse("M1.5,3 L6,3 L7.5,4.8 L14.5,4.8 L14.5,13 L1.5,13 Z");
+        resources["RotateIcon"] = StreamGeometry.Parse("M2,11 A6,6 0 0 1 14,11 L16,11 L13,15 L10,11 L12,11 A4,4 0 0 0 4,11 Z");
         resources["SaveIcon"] = StreamGeometry.Parse("M2,2 L11.5,2 L14,4.5 L14,14 L2,14 Z M4.5,2 L4.5,6 L10.5,6 L10.5,2 Z M4.5,9 L11.5,9 L11.5,13 L4.5,13 Z");
         // Same path as RefreshIcon, so both buttons show the same glyph.
         resources["ResetIcon"] = StreamGeometry.Parse("M8,1 A7,7 0 1 0 15,8 L13,8 A5,5 0 1 1 8,3 L8,6 L12.5,3 L8,0 Z");
@@ -57,5 +59,8 @@ public partial class MainWindow : Window
         // A factory gives each items control its own WrapPanel, since a control can have only one
         // parent.
         resources["WrapItemsPanel"] = new FuncTemplate<Panel?>(() => new WrapPanel());
+
+        resources["PageCardTemplate"] = new FuncDataTemplate<object>((_, _) => window.BuildPageCard());
+        resources["CloudProviderTemplate"] = new FuncDataTemplate<object>((_, _) => BuildCloudProviderRow());
     }
 }

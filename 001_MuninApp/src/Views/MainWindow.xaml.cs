@@ -13,7 +13,7 @@ namespace Munin.App.Views;
 
 public partial class MainWindow : Window
 {
-    public MainWindow() => InitializeComponent();
+    public MainWindow() => InitializeComponent(this);
 
     /// <summary>
     /// Builds one page card in code; every binding is relative, so it assumes a page item as
@@ -89,10 +89,10 @@ public partial class MainWindow : Window
         Grid.SetColumn(actions, 1);
         footer.Children.Add(actions);
 
-        actions.Children.Add(CreatePageButton("Move earlier", "MovePageUpCommand", "IconChevronUp"));
-        actions.Children.Add(CreatePageButton("Move later", "MovePageDownCommand", "IconChevronDown"));
-        actions.Children.Add(CreatePageButton("Rotate 90°", "RotatePageCommand", "IconRotate"));
-        actions.Children.Add(CreatePageButton("Delete page", "DeletePageCommand", "IconDelete"));
+        actions.Children.Add(CreatePageButton("Move earlier", "MovePageUpCommand", "ChevronUpIcon"));
+        actions.Children.Add(CreatePageButton("Move later", "MovePageDownCommand", "ChevronDownIcon"));
+        actions.Children.Add(CreatePageButton("Rotate 90°", "RotatePageCommand", "RotateIcon"));
+        actions.Children.Add(CreatePageButton("Delete page", "DeletePageCommand", "DeleteIcon"));
 
         return card;
     }
@@ -105,7 +105,11 @@ public partial class MainWindow : Window
         // The card's DataContext is the page item, so the command is resolved on the element named
         // "Root" (the window) and reached through its DataContext; one window-level command serves
         // every card.
-        button.Bind(Button.CommandProperty, new Binding("DataContext." + commandName) { ElementName = "Root" });
+        button.Bind(Button.CommandProperty, new Binding("DataContext." + commandName)
+        {
+            ElementName = "Root",
+            NameScope = new WeakReference<INameScope?>(NameScope.GetNameScope(this)),
+        });
         // An empty binding passes the card's own DataContext, the page item, as the parameter,
         // which tells the shared command which page to act on.
         button.Bind(Button.CommandParameterProperty, new Binding());
