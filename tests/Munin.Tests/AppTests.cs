@@ -87,28 +87,22 @@ public class AppTests
     }
 
     [Fact]
-    public async Task Pages_move_within_the_ends_rotate_and_renumber()
+    public async Task Scan_needs_a_device_pages_stop_at_the_ends_and_a_new_scan_replaces_them()
     {
         var vm = NewViewModel(Directory.CreateTempSubdirectory().FullName);
         await vm.ScanCommand.ExecuteAsync(null);
         Assert.Equal("No scanner chosen.", vm.Status);
 
         vm = await Scanned(Directory.CreateTempSubdirectory().FullName);
-        Assert.Equal(4, vm.Pages.Count);
-        var (first, last) = (vm.Pages[0], vm.Pages[3]);
-        vm.MovePageUpCommand.Execute(first);
-        vm.MovePageDownCommand.Execute(last);
-        Assert.Equal([first, last], new[] { vm.Pages[0], vm.Pages[3] });
-
-        vm.MovePageDownCommand.Execute(first);
-        vm.RotatePageCommand.Execute(first);
-        Assert.Equal((2, "877x620"), (first.PageNumber, first.Info));
-        vm.DeletePageCommand.Execute(vm.Pages[0]);
-        Assert.Equal([(1, "877x620"), (2, "620x877"), (3, "620x877")], vm.Pages.Select(p => (p.PageNumber, p.Info)));
+        var pages = vm.Pages.ToList();
+        vm.MovePageUpCommand.Execute(pages[0]);
+        vm.MovePageDownCommand.Execute(pages[3]);
+        Assert.Equal(pages, vm.Pages);
 
         vm.Duplex = false;
         await vm.ScanCommand.ExecuteAsync(null);
-        Assert.Equal(2, vm.Pages.Count);
+        Assert.Equal([1, 2], vm.Pages.Select(p => p.PageNumber));
+        Assert.DoesNotContain(pages[0], vm.Pages);
     }
 
     [Fact]

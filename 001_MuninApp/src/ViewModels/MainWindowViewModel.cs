@@ -161,7 +161,7 @@ public partial class MainWindowViewModel : ObservableObject
     {
         int from = Pages.IndexOf(page);
         int to = from + step;
-        if (from < 0 || to < 0 || to >= Pages.Count)
+        if (to < 0 || to >= Pages.Count)
             return;
         Pages.Move(from, to);
         Renumber();
