@@ -47,13 +47,9 @@ public class AppTests
     [AvaloniaFact]
     public async Task Window_card_buttons_and_connect_button_run_their_commands()
     {
-        var vm = NewViewModel(Directory.CreateTempSubdirectory().FullName);
+        var vm = await Scanned(Directory.CreateTempSubdirectory().FullName);
         var window = new MainWindow { DataContext = vm };
         window.Show();
-        await vm.LoadAsync();
-        vm.SelectedDevice = vm.Devices[0];
-        vm.Dpi = 75;
-        await vm.ScanCommand.ExecuteAsync(null);
         Dispatcher.UIThread.RunJobs();
         Assert.Equal(4, window.GetVisualDescendants().OfType<Image>().Count(image => image.Source is not null));
 
