@@ -37,7 +37,7 @@ public partial class MainWindowViewModel : ObservableObject
 
     public static string[] ColorModes { get; } = ["BlackWhite", "Color"];
     public static string[] OutputFormats { get; } = ["Pdf", "Jpeg", "Tiff"];
-    public static string[] DestinationKinds { get; } = [SeparateExporter.FolderKey, "Ftp"];
+    public static string[] DestinationKinds { get; } = [DestinationKeys.FolderKey, "Ftp"];
 
     [ObservableProperty]
     private ScannerDevice? selectedDevice;
@@ -217,7 +217,7 @@ public partial class MainWindowViewModel : ObservableObject
             return;
         }
         IDestination destination;
-        if (Profile.DestinationKind == SeparateExporter.FolderKey)
+        if (Profile.DestinationKind == DestinationKeys.FolderKey)
         {
             if (string.IsNullOrWhiteSpace(Profile.DestinationTarget))
             {

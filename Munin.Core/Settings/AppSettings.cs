@@ -39,7 +39,7 @@ public sealed record AppSettings
     public string? LastProfileName { get; init; }               // kCfgLastOffLineParamSetName
 
     // Send tab. Stored as raw strings so the Core model stays free of OS-specific types.
-    public string Destination { get; init; } = SeparateExporter.FolderKey; // kCfgPSendDestination
+    public string Destination { get; init; } = DestinationKeys.FolderKey; // kCfgPSendDestination
     public string CloudServerUrl { get; init; } = "http://localhost:3000";
     public string UpdateFeedUrl { get; init; } = "";
     public string? AccountEmail { get; init; }

@@ -3,7 +3,7 @@ namespace Munin.Core;
 /// <summary>
 /// Keys of the send destinations, as <see cref="Profiles.ScanProfile.DestinationKind"/> names them.
 /// </summary>
-public static class SeparateExporter
+public static class DestinationKeys
 {
     public const string FolderKey = "Folder";
 }
