@@ -51,7 +51,7 @@ public partial class MainWindow : Window
             text.Bind(TextBlock.TextProperty, new Binding("Label"));
             text.Bind(Visual.OpacityProperty, new Binding("IsAvailable")
             {
-                Converter = BoolToTextConverter.GatedOpacity
+                Converter = BoolToOpacityConverter.GatedOpacity
             });
             return text;
         });

@@ -2,7 +2,7 @@ using Avalonia.Data.Converters;
 
 namespace Munin.App.Converters;
 
-public static class BoolToTextConverter
+public static class BoolToOpacityConverter
 {
     /// <summary>An available item shows at full opacity, an unavailable one faded.</summary>
     public static readonly IValueConverter GatedOpacity =
