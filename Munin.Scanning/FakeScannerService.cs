@@ -23,8 +23,8 @@ public sealed class FakeScannerService : IScannerService
             new ScannerDevice(
                 Id: "fake:raven-go",
                 Name: "Raven Go (simulated)",
-                VendorId: 1592,
-                ProductId: 12826),
+                VendorId: RavenGo.VendorId,
+                ProductId: RavenGo.ProductId),
         ]);
 
     public async IAsyncEnumerable<ScannedPage> ScanAsync(
