@@ -1,9 +1,6 @@
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 using CommunityToolkit.Mvvm.ComponentModel;
-
-using Munin.Core;
 
 namespace Munin.App.ViewModels;
 

@@ -1,7 +1,4 @@
 using FluentFTP;
-using System;
-using System.Threading;
-using System.Threading.Tasks;
 
 namespace Munin.Core.Destinations;
 

@@ -7,7 +7,6 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using CommunityToolkit.Mvvm.Input;
 using FluentFTP;
-using Munin.App;
 using Munin.App.ViewModels;
 using Munin.App.Views;
 using Munin.Core.Settings;
